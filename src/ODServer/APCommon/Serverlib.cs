@@ -143,9 +143,7 @@ namespace Obdalin.APCommon
 			foreach(ActivatedServiceTypeEntry item in RemotingConfiguration.GetRegisteredActivatedServiceTypes())
 			{
 				string str;
-				str = item.ToString();
-				str = str.Substring(str.IndexOf("'") + 1);
-				str = str.Substring(0, str.IndexOf("'"));
+				str = item.TypeName + ", " + item.AssemblyName;
 				list.Add(str);
 			}
 
@@ -943,7 +941,7 @@ namespace Obdalin.APCommon
 				odb.BeginTran();
                 string varUser = odb.UserInfo.UserNo;				
 				
-				string sql="DELETE messys06d2 " +
+				string sql="DELETE FROM messys06d2 " +
 					" where user_no='" + SqlText(varUser) + "' " +
 					"   and prog_no='" + SqlText(prog_no) + "' " +
 					"   and form_no='" + SqlText(form_no) + "' " +
