@@ -53,10 +53,11 @@ namespace Obdalin.DBAccess
 			string where = "";
 			foreach (string key in keys.Split(','))
 			{
-				object value = odb.GetParam[key.Trim()];
+				string field = key.Trim();
+				object value = odb.GetParam[field];
 				if (value != null)
 				{
-					where += (where == "" ? " where " : " and ") + key.Trim() + "='" + ValidateUtil.ToString(value).Replace("'", "''") + "'";
+					where += (where == "" ? " where " : " and ") + field + "='" + ValidateUtil.ToString(value).Replace("'", "''") + "'";
 				}
 			}
 			ExchTable et = odb.ExecuteExchTable(TableName, TableKeys, "select * from " + TableName + where);
