@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Data;
 using Obdalin.DBAccess;
 
 namespace Obdalin.Framework
