@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Data;
 using Obdalin.DBAccess;
 using Obdalin.Framework;
