@@ -185,7 +185,9 @@ namespace Obdalin.DBAccess
 
 		public ExchTable ExecuteExchTable(string table)
 		{
-			return ExecuteExchTable(table, "", "select * from " + table + " where 1=0");
+			ExchTable et = new ExchTable(table, "");
+			et.DataTable = SchemaTable(table);
+			return et;
 		}
 
 		public ExchTable ExecuteExchTable(string table, string keys, string sql)
