@@ -18,13 +18,13 @@ create table messys06d4 (role_no varchar(20), prog_no varchar(20), role_user var
 
 -- forms and grids
 create table messys03h (guid varchar(36) primary key, prog_no varchar(20), form_no varchar(50), obj_no varchar(50), obj_ty varchar(20),
-	obj_bo varchar(50), gb varchar(100), tw varchar(100), en varchar(100), blank varchar(20), cmdbtn varchar(50), col_index varchar(10),
+	obj_bo varchar(50), gb varchar(100), tw varchar(100), en varchar(100), blank varchar(20), cmdbtn varchar(50), col_index integer,
 	datadef varchar(100), datatype varchar(20), lowerupper varchar(20), datadig varchar(20), dsp_name varchar(100), enable varchar(20),
 	heigth varchar(20), keyintype varchar(20), lanauage varchar(20), map_name varchar(50), obj_left varchar(20), obj_top varchar(20),
 	selectmode varchar(20), tabindex varchar(20), width varchar(20), winkey varchar(100), winlist varchar(200),
 	winselectkey varchar(100), winselectval varchar(100), winsource varchar(500), wintitle varchar(100), winwidth varchar(20));
 create table messys03d1 (guid varchar(36) primary key, prog_no varchar(20), form_no varchar(50), dg_name varchar(50),
-	obj_no varchar(50), col_index varchar(10), gb varchar(100), tw varchar(100), en varchar(100));
+	obj_no varchar(50), col_index integer, gb varchar(100), tw varchar(100), en varchar(100));
 
 -- system parameters, kinds, numbering, periods
 create table messys10h (pb_no varchar(50) primary key, pb_value varchar(500));
@@ -97,7 +97,7 @@ $$;
 
 -- the grid's columns in order, caption in the language
 create function sp_right_user_grid(p_user_no text, p_prog_no text, p_form_no text, p_dg_name text, p_lang text)
-returns table (obj_no varchar, col_index varchar, caption varchar)
+returns table (obj_no varchar, col_index integer, caption varchar)
 language sql stable as $$
 	select d.obj_no, d.col_index, case p_lang when 'TW' then d.tw when 'EN' then d.en else d.gb end
 	from messys03d1 d

@@ -152,12 +152,15 @@ namespace Obdalin.APCommon.Tests
 		[Fact]
 		public void FormGridStyleGetGivesTheGridColumnsInOrder()
 		{
-			TestDb.Execute("insert into messys03d1 (guid,prog_no,form_no,dg_name,obj_no,col_index,gb,en) values " +
-				"('g14a','p14','f14','dg','b','2','乙','B'),('g14b','p14','f14','dg','a','1','甲','A'),('g14c','p14','f14','other','c','0','丙','C')");
+			TestDb.Execute("insert into messys03d1 (guid,prog_no,form_no,dg_name,obj_no,col_index,gb,en) select 'g14'||i,'p14','f14','dg','c'||i,i,'列'||i,'C'||i " +
+				"from generate_series(11,1,-1) i;insert into messys03d1 (guid,prog_no,form_no,dg_name,obj_no,col_index) values ('g14x','p14','f14','other','x',0)");
 			DataTable dt = (DataTable)proxy.FormGridStyleGet(TestDb.Request("t14", "prog_no", "p14", "form_no", "f14", "dg_name", "dg"))["dtsys03"];
-			Assert.Equal(2, dt.Rows.Count);
-			Assert.Equal("a", dt.Rows[0]["obj_no"]);
-			Assert.Equal("乙", dt.Rows[1]["caption"]);
+			Assert.Equal(11, dt.Rows.Count);
+			for (int i = 0; i < 11; i++)
+			{
+				Assert.Equal("c" + (i + 1), dt.Rows[i]["obj_no"]);
+			}
+			Assert.Equal("列10", dt.Rows[9]["caption"]);
 		}
 
 		[Fact]
