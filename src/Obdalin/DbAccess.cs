@@ -298,10 +298,19 @@ namespace Obdalin.DBAccess
 		/// <summary>
 		/// The next document number of kind sysId/sysCode in the month of sysDate: sysCode + yyMM + serial,
 		/// skipping a number that stands in tableName.keyCode or in the comma list valueList.
+		/// The kind's counter stays locked until the open transaction (or its own, without one) ends.
 		/// </summary>
 		public string AutoNOA(string sysDate, string sysId, string sysCode, string tableName, string keyCode, string valueList)
 		{
 			DateTime date = DateTime.Parse(sysDate);
+			bool ownTran = tran == null;
+			if (ownTran)
+			{
+				BeginTran();
+			}
+			NpgsqlCommand lockCmd = Command("select pg_advisory_xact_lock(hashtext(@kind))");
+			lockCmd.Parameters.AddWithValue("@kind", "messys16h," + sysId + "," + sysCode + "," + date.ToString("yyyyMM"));
+			lockCmd.ExecuteNonQuery();
 			string keys = "sys_id,sys_code,sys_yy,sys_mm";
 			ExchTable et = ExecuteExchTable("messys16h", keys, sysId + "," + sysCode + "," + date.ToString("yyyy") + "," + date.ToString("MM"), "");
 			int serial = et.Eof ? 0 : Convert.ToInt32(et["sys_seq"]);
@@ -328,6 +337,10 @@ namespace Obdalin.DBAccess
 			}
 			et["sys_seq"] = serial;
 			ExecuteUpdate(et);
+			if (ownTran)
+			{
+				Commit();
+			}
 			return no;
 		}
 	}

@@ -32,6 +32,9 @@ namespace Obdalin.APCommon.Tests
 			et["file_name"] = "a.txt";
 			et["file_data"] = new byte[] { 1, 2, 3 };
 			Assert.True(proxy.FilesDataSave(TestDb.Request("t24", "mespbfile", et)).IsSuccess);
+			et.PreInsert();
+			et["code_key"] = new string('k', 60);
+			Assert.False(proxy.FilesDataSave(TestDb.Request("t24", "mespbfile", et)).IsSuccess);
 
 			et = Get("FilesDataGet", request, "mespbfile");
 			Assert.Equal(new byte[] { 1, 2, 3 }, et["file_data"]);
@@ -52,6 +55,9 @@ namespace Obdalin.APCommon.Tests
 				et["ad_oseq"] = seq;
 			}
 			proxy.AddrDataSave(TestDb.Request("t25", "mespbaddh", et));
+			et.PreInsert();
+			et["code_key"] = new string('k', 60);
+			Assert.False(proxy.AddrDataSave(TestDb.Request("t25", "mespbaddh", et)).IsSuccess);
 
 			Assert.Equal("01", Get("AddrDataGet", request, "mespbaddh")["ad_oseq"]);
 			request["AD_OSEQ"] = "01";
@@ -79,6 +85,9 @@ namespace Obdalin.APCommon.Tests
 			et["code_key"] = "k26";
 			et["remark"] = "备注";
 			proxy.RemarkDataSave(TestDb.Request("t26", "mespbrem", et));
+			et.PreInsert();
+			et["code_key"] = new string('k', 60);
+			Assert.False(proxy.RemarkDataSave(TestDb.Request("t26", "mespbrem", et)).IsSuccess);
 
 			et = Get("RemarkDataGet", request, "mespbrem");
 			Assert.Equal("备注", et["remark"]);
@@ -137,6 +146,10 @@ namespace Obdalin.APCommon.Tests
 			et["mt_seq"] = "0001";
 			et = Get("MT00D4_SaveData", TestDb.Request("t29", "mesmt00d4", et), "mesmt00d4");
 			Assert.Equal("n29", et["sa_odseq"]);
+			et.PreInsert();
+			et["mt_asid"] = "X";
+			et["mt_asno"] = new string('n', 30);
+			Assert.False(proxy.MT00D4_SaveData(TestDb.Request("t29", "mesmt00d4", et)).IsSuccess);
 
 			et = Get("MT00D4_GetData", TestDb.Request("t29", "mt_asid", "B", "sa_asid", "A", "sa_odseq", "n29", "sa_seq", "0001"), "mesmt00d4");
 			Assert.Equal("0001", et["mt_seq"]);
@@ -158,6 +171,11 @@ namespace Obdalin.APCommon.Tests
 			et["hold_yn"] = "Y";
 			proxy.HOLDH_SaveData(TestDb.Request("t30", "mesholdh", et));
 			Assert.Equal("Y", TestDb.Query("select hold_yn from mesod01h where od_serno='o30'").Rows[0][0]);
+			et.PreInsert();
+			et["hold_code"] = "OD";
+			et["hold_no"] = new string('o', 60);
+			et["hold_yn"] = "Y";
+			Assert.False(proxy.HOLDH_SaveData(TestDb.Request("t30", "mesholdh", et)).IsSuccess);
 
 			et = Get("HOLDH_GetData", request, "mesholdh");
 			Assert.Equal("Y", et["hold_yn"]);
@@ -175,6 +193,9 @@ namespace Obdalin.APCommon.Tests
 			et["code_key"] = "k31";
 			et["image"] = new byte[] { 9, 8 };
 			proxy.IMAGE_SaveData(TestDb.Request("t31", "mespbimage", et));
+			et.PreInsert();
+			et["code_key"] = new string('k', 60);
+			Assert.False(proxy.IMAGE_SaveData(TestDb.Request("t31", "mespbimage", et)).IsSuccess);
 
 			et = Get("IMAGE_GetData", request, "mespbimage");
 			Assert.Equal(new byte[] { 9, 8 }, et["image"]);
@@ -215,6 +236,7 @@ namespace Obdalin.APCommon.Tests
 			{
 				Assert.Equal(closed[i], proxy.CheckClsd(TestDb.Request("t34", "sys_id", "s34", "sys_date", dates[i]))["flg_close"]);
 			}
+			Assert.Equal(true, proxy.CheckClsd(TestDb.Request("t34", "sys_id", "none34", "sys_date", dates[0]))["flg_close"]);
 		}
 	}
 }

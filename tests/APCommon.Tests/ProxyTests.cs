@@ -200,7 +200,11 @@ namespace Obdalin.APCommon.Tests
 			other.Qufld = "b";
 			ExchData reply = proxy.RoleQuerySet(TestDb.Request("t18", "prog_no", "p18", "form_no", "f18", "QueryObj", new FormQueryObj[] { kept, other }));
 			Assert.True(reply.IsSuccess);
+			proxy.RoleQuerySet(TestDb.Request("t18", "prog_no", "p18", "form_no", "f18", "QueryObj", new FormQueryObj[] { kept, other }));
 			proxy.RoleQuerySet(TestDb.Request("t18", "prog_no", "p18", "form_no", "f18", "QueryObj", new FormQueryObj[] { other }));
+			FormQueryObj tooLong = new FormQueryObj();
+			tooLong.Quval = new string('v', 300);
+			Assert.False(proxy.RoleQuerySet(TestDb.Request("t18", "prog_no", "p18", "form_no", "f18", "QueryObj", new FormQueryObj[] { tooLong })).IsSuccess);
 
 			FormQueryObj[] read = (FormQueryObj[])proxy.RoleQueryGet(TestDb.Request("t18", "prog_no", "p18", "form_no", "f18"))["FormQuery"];
 			Assert.Equal(2, read.Length);

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Obdalin.DBAccess;
 using Xunit;
 
@@ -19,6 +20,13 @@ namespace Obdalin.APCommon.Tests
 			db.Close();
 		}
 
+		private string secondNo;
+
+		private void NextNumberIn202702(object db)
+		{
+			secondNo = Serverlib.AutoNOA((DbAccess)db, "2027/02/01", "t36", "SO", "", "", "");
+		}
+
 		[Fact]
 		public void AutoNOANumbersByKindAndMonthSkippingUsedOnes()
 		{
@@ -28,6 +36,20 @@ namespace Obdalin.APCommon.Tests
 			Assert.Equal("SO26120004", Serverlib.AutoNOA(db, "2026/12/10", "t36", "SO", "mesod01h", "od_serno", "SO26120002"));
 			Assert.Equal("SO27010001", Serverlib.AutoNOA(db, "2027/01/05", "t36", "SO", "", "", ""));
 			db.Close();
+
+			DbAccess first = TestDb.Open("t36");
+			DbAccess second = TestDb.Open("t36");
+			first.BeginTran();
+			string firstNo = Serverlib.AutoNOA(first, "2027/02/01", "t36", "SO", "", "", "");
+			Thread other = new Thread(new ParameterizedThreadStart(NextNumberIn202702));
+			other.Start(second);
+			Thread.Sleep(500);
+			first.Commit();
+			other.Join();
+			Assert.Equal("SO27020001", firstNo);
+			Assert.Equal("SO27020002", secondNo);
+			first.Close();
+			second.Close();
 		}
 
 		[Fact]
@@ -52,6 +74,7 @@ namespace Obdalin.APCommon.Tests
 				DbAccess db = TestDb.Open("t38");
 				object[] args = i == 2 ? new object[] { db } : i == 3 ? new object[] { db, "c38", "02" } : new object[] { db, "c38" };
 				string[] ret = (string[])typeof(Serverlib).GetMethod(calls[i]).Invoke(null, args);
+				db.ExecuteScalar("select 1");
 				db.Close();
 				Assert.Equal(13, ret.Length);
 				Assert.Equal(addresses[i], ret[9]);

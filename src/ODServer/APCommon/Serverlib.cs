@@ -954,6 +954,20 @@ namespace Obdalin.APCommon
 				{
 					foreach(FormQueryObj queryItem in QueryObj)
 					{
+						if(queryItem.Quchk)
+						{
+							//勾选的条件上面未删除, 再次送来时先删除原有的一笔
+							string twin="DELETE FROM messys06d2 " +
+								" where user_no='" + SqlText(varUser) + "' " +
+								"   and prog_no='" + SqlText(prog_no) + "' " +
+								"   and form_no='" + SqlText(form_no) + "' " +
+								"   and qu_chk='Y' " +
+								"   and coalesce(qu_lnk,'')='" + SqlText(queryItem.Qulnk) + "' " +
+								"   and coalesce(qu_fld,'')='" + SqlText(queryItem.Qufld) + "' " +
+								"   and coalesce(qu_rem,'')='" + SqlText(queryItem.Qurem) + "' " +
+								"   and coalesce(qu_val,'')='" + SqlText(queryItem.Quval) + "'";
+							odb.ExecuteNonQuery(twin);
+						}
 						ExchTable et=odb.ExecuteExchTable("messys06d2");
 
                         et.PreInsert();
@@ -973,9 +987,10 @@ namespace Obdalin.APCommon
 				odb.Commit();
 
 			}
-			catch
+			catch(Exception ex)
 			{
 				odb.Rollback();
+				odb.OnDBAccessErrorLog("RoleQuerySet",ex,"err");
 			}
 				
 			return odb.SendParam;
@@ -1318,6 +1333,7 @@ namespace Obdalin.APCommon
 				ret[11]=IDR.GetString(0);
 				ret[12]=IDR.GetString(1);
 			}
+			IDR.Close();
 			return ret;
 		}
 		#endregion

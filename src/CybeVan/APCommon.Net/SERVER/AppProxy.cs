@@ -717,8 +717,9 @@ namespace Obdalin.APCommon
 				 ExchTable sv  = (ExchTable)Parameters[ss.TableName];
 				 ss.SaveData(sv);
 			}
-			catch
+			catch(Exception e)
 			{
+				db.OnDBAccessErrorLog("FilesDataSave",e,"err");
 			}
 			finally
 			{
@@ -786,8 +787,9 @@ namespace Obdalin.APCommon
 				ExchTable sv  = (ExchTable)Parameters[ss.TableName];
 				ss.SaveData(sv);
 			}
-			catch
+			catch(Exception e)
 			{
+				db.OnDBAccessErrorLog("AddrDataSave",e,"err");
 			}
 			finally
 			{
@@ -853,8 +855,9 @@ namespace Obdalin.APCommon
 				ExchTable sv  = (ExchTable)Parameters[ss.TableName];
 				ss.SaveData(sv);
 			}
-			catch
+			catch(Exception e)
 			{
+				db.OnDBAccessErrorLog("RemarkDataSave",e,"err");
 			}
 			finally
 			{
@@ -973,7 +976,7 @@ namespace Obdalin.APCommon
 			}
 			catch(Exception ex)
 			{
-				LoggedError.EventLog(ex);
+				db.OnDBAccessErrorLog("MT00D4_SaveData",ex,"err");
 			}
 			finally
 			{
@@ -1062,7 +1065,7 @@ namespace Obdalin.APCommon
 			catch(Exception ex)
 			{
 				db.Rollback();
-				LoggedError.EventLog(ex);
+				db.OnDBAccessErrorLog("HOLDH_SaveData",ex,"err");
 			}
 			finally
 			{
@@ -1120,7 +1123,7 @@ namespace Obdalin.APCommon
 			}
 			catch(Exception ex)
 			{
-				LoggedError.EventLog(ex);
+				db.OnDBAccessErrorLog("IMAGE_SaveData",ex,"err");
 			}
 			finally
 			{

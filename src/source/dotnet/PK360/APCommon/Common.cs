@@ -130,6 +130,7 @@ namespace Obdalin.APCommon
             }
             catch (Exception exp)
             {
+                flg_close = true;
                 odb.OnDBAccessErrorLog("CheckClsd", exp, "err");
             }
             finally
