@@ -147,12 +147,12 @@ namespace Obdalin.APCommon
 		{
 			DbAccess db = this.InitilizeParam(Parameters);
 			string tbN = (string)Parameters["tabName"];
-			string[] ss  = (string[])Parameters["guids"];
+			string[] guids = (string[])Parameters["guids"];
 			
 			ExchData rData = db.SendParam;
 			try
 			{
-				rData = Serverlib.LotDoSure(db,tbN,ss);
+				rData = Serverlib.LotDoSure(db,tbN,guids);
 			}
 			catch(Exception e)
 			{
@@ -691,11 +691,11 @@ namespace Obdalin.APCommon
 			ExchData rData = null;
 			try
 			{
-				string tbN = (string)Parameters["CodeNo"];
-				string gid = (string)Parameters["CodeKey"];
+				string codeNo = (string)Parameters["CodeNo"];
+				string codeKey = (string)Parameters["CodeKey"];
 
-				mespbfile ss = new mespbfile(db);
-				rData = ss.FilesDataGet(tbN,gid);
+				mespbfile pbfile = new mespbfile(db);
+				rData = pbfile.FilesDataGet(codeNo,codeKey);
 			}
 			catch
 			{
@@ -713,9 +713,9 @@ namespace Obdalin.APCommon
 			ExchData rData = null;
 			try
 			{
-				 mespbfile  ss = new mespbfile(db);
-				 ExchTable sv  = (ExchTable)Parameters[ss.TableName];
-				 ss.SaveData(sv);
+				 mespbfile  pbfile = new mespbfile(db);
+				 ExchTable sv  = (ExchTable)Parameters[pbfile.TableName];
+				 pbfile.SaveData(sv);
 			}
 			catch(Exception e)
 			{
@@ -736,8 +736,8 @@ namespace Obdalin.APCommon
 			try
 			{
 				string guid = Parameters.GetString("guid");
-				mespbfile ss = new mespbfile(db);
-				ss.Delete(guid);
+				mespbfile pbfile = new mespbfile(db);
+				pbfile.Delete(guid);
 			}
 			catch
 			{
@@ -759,13 +759,13 @@ namespace Obdalin.APCommon
 			ExchData rData = null;
 			try
 			{
-				string tbN    = (string)Parameters["CodeNo"];
-				string gid    = (string)Parameters["CodeKey"];
+				string codeNo  = (string)Parameters["CodeNo"];
+				string codeKey = (string)Parameters["CodeKey"];
 				string asq    = (string)Parameters["AD_OSEQ"];  
 				TagDBMoveMethod ldm  = (TagDBMoveMethod)Parameters["LoadMethod"];   
 		
-				mespbaddh ss = new mespbaddh(db);
-				rData = ss.AddrDataGet(tbN,gid,asq,ldm);
+				mespbaddh pbaddh = new mespbaddh(db);
+				rData = pbaddh.AddrDataGet(codeNo,codeKey,asq,ldm);
 			}
 			catch
 			{
@@ -783,9 +783,9 @@ namespace Obdalin.APCommon
 			ExchData rData = null;
 			try
 			{
-				mespbaddh ss = new mespbaddh(db);
-				ExchTable sv  = (ExchTable)Parameters[ss.TableName];
-				ss.SaveData(sv);
+				mespbaddh pbaddh = new mespbaddh(db);
+				ExchTable sv  = (ExchTable)Parameters[pbaddh.TableName];
+				pbaddh.SaveData(sv);
 			}
 			catch(Exception e)
 			{
@@ -806,8 +806,8 @@ namespace Obdalin.APCommon
 			try
 			{
 				string guid = Parameters.GetString("guid");
-				mespbaddh ss = new mespbaddh(db);
-				ss.Delete(guid);
+				mespbaddh pbaddh = new mespbaddh(db);
+				pbaddh.Delete(guid);
 			}
 			catch
 			{
@@ -829,11 +829,11 @@ namespace Obdalin.APCommon
 			ExchData rData = null;
 			try
 			{
-				string tbN    = (string)Parameters["CodeNo"];
-				string gid    = (string)Parameters["CodeKey"];
+				string codeNo  = (string)Parameters["CodeNo"];
+				string codeKey = (string)Parameters["CodeKey"];
 
-				mespbrem ss = new mespbrem(db);
-				rData = ss.RemarkDataGet(tbN, gid);
+				mespbrem pbrem = new mespbrem(db);
+				rData = pbrem.RemarkDataGet(codeNo, codeKey);
 			}
 			catch
 			{
@@ -851,9 +851,9 @@ namespace Obdalin.APCommon
 			ExchData rData = null;
 			try
 			{
-				mespbrem ss = new mespbrem(db);
-				ExchTable sv  = (ExchTable)Parameters[ss.TableName];
-				ss.SaveData(sv);
+				mespbrem pbrem = new mespbrem(db);
+				ExchTable sv  = (ExchTable)Parameters[pbrem.TableName];
+				pbrem.SaveData(sv);
 			}
 			catch(Exception e)
 			{
@@ -874,8 +874,8 @@ namespace Obdalin.APCommon
 			try
 			{
 				string guid = Parameters.GetString("guid");
-				mespbrem ss = new mespbrem(db);
-				ss.Delete(guid);
+				mespbrem pbrem = new mespbrem(db);
+				pbrem.Delete(guid);
 			}
 			catch
 			{

@@ -408,10 +408,10 @@ namespace Obdalin.APCommon
 				string User_Org="";
 				string User_P="";
 
-				string snd="";
-				string sad="";
-				string su="";
-				string sp="";
+				string Mail_Smtp="";
+				string Mail_Addr="";
+				string Mail_User="";
+				string Mail_Pwd="";
 
 				//客户端版本检查
 				if(CheckPermit(odb)==false)
@@ -430,10 +430,10 @@ namespace Obdalin.APCommon
 					User_Org = IDR.IsDBNull(2) ? "" : IDR.GetString(2);
 					User_P = IDR.IsDBNull(3) ? "" : IDR.GetString(3);
 
-					snd = IDR.IsDBNull(4) ? "" : IDR.GetString(4);
-					sad = IDR.IsDBNull(5) ? "" : IDR.GetString(5);
-					su = IDR.IsDBNull(6) ? "" : IDR.GetString(6);
-					sp = IDR.IsDBNull(7) ? "" : IDR.GetString(7);
+					Mail_Smtp = IDR.IsDBNull(4) ? "" : IDR.GetString(4);
+					Mail_Addr = IDR.IsDBNull(5) ? "" : IDR.GetString(5);
+					Mail_User = IDR.IsDBNull(6) ? "" : IDR.GetString(6);
+					Mail_Pwd = IDR.IsDBNull(7) ? "" : IDR.GetString(7);
 					
 					//判断用户密码正确
 					if(!User_Pwd.Equals(User_P))
@@ -447,10 +447,10 @@ namespace Obdalin.APCommon
 						dr.role_no=User_Role;	
 						dr.org_no=User_Org;
 						dr.flg_login=true;
-						dr.mail_addr=sad;
-						dr.mail_user =su;
-						dr.mail_pwd=sp;
-						dr.mail_smtp=snd;
+						dr.mail_addr=Mail_Addr;
+						dr.mail_user =Mail_User;
+						dr.mail_pwd=Mail_Pwd;
+						dr.mail_smtp=Mail_Smtp;
 					}
 				}
 				else
@@ -1201,7 +1201,7 @@ namespace Obdalin.APCommon
 				string PBodid=PBValueOne(odb,"SYS_ODID");
 				if (PBodid!=sys_Odid)
 				{
-					string PBValue="1";
+					string Sys_Rate="1";
 
 					string Sys_Rate1="1";
 					string Sys_Rate2="1";
@@ -1218,15 +1218,15 @@ namespace Obdalin.APCommon
 
 					if (sys_Reid=="2")
 					{
-						PBValue=Sys_Rate2;
+						Sys_Rate=Sys_Rate2;
 					}
 					else
 					{
-						PBValue=Sys_Rate1;
+						Sys_Rate=Sys_Rate1;
 					}
 					
 					strSQL="";
-					switch (PBValue)
+					switch (Sys_Rate)
 					{
 						case "1":
 							strSQL="select od_bkin ";
@@ -1290,9 +1290,9 @@ namespace Obdalin.APCommon
 		public static string[] CusuIvar(DbAccess odb,string cu_no) 
 		{
 			object obj=odb.ExecuteScalar("select cu_ivar from mescusuh where cu_no='" + SqlText(cu_no) + "'");
-			string cu_poar=ValidateUtil.ToString(obj);
+			string cu_ivar=ValidateUtil.ToString(obj);
 	
-			return CusuAddr( odb,  cu_no,  cu_poar);
+			return CusuAddr( odb,  cu_no,  cu_ivar);
 		}
 		public static string[] CusuPoar(DbAccess odb,string cu_no) 
 		{
@@ -1403,9 +1403,9 @@ namespace Obdalin.APCommon
 					string[] seqItem=(string[])seqList[i];
 					string curval=seqItem[0]; //当前内码
 					string newval=n.ToString("0000");//新序号
-					string gud=seqItem[2];//GUID  
+					string guid=seqItem[2];//GUID  
 
-					string sql="update " + tabName + " set " + tabSeqno + "='" + newval + "' where guid='" + SqlText(gud) + "'";
+					string sql="update " + tabName + " set " + tabSeqno + "='" + newval + "' where guid='" + SqlText(guid) + "'";
 					odb.ExecuteNonQuery(sql);			
 
 				}
@@ -1416,9 +1416,9 @@ namespace Obdalin.APCommon
 					string[] seqItem=(string[])seqList[i];
 					string oldval=seqItem[0]; //当前内码
 					string curval=seqItem[1]; //当前内码
-					string gud=seqItem[2];//GUID  
+					string guid=seqItem[2];//GUID  
 					
-					string sql="update " + tabName + " set " + tabSeqno + "='" + SqlText(curval) + "' where guid='" + SqlText(gud) + "'";
+					string sql="update " + tabName + " set " + tabSeqno + "='" + SqlText(curval) + "' where guid='" + SqlText(guid) + "'";
 					odb.ExecuteNonQuery(sql);			
 
 				}
