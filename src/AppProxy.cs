@@ -19,10 +19,7 @@ namespace Obdalin.APCommon
 		{
 
 			UserInfo info = (UserInfo)Parameters["__loginUser__"];
-			string csd	  = info.ConnString;
-			TagDBType typ = info.DBType;
-			
-			DbAccess db = DbAccess.CreateDB(csd,typ);
+			DbAccess db = DbAccess.CreateDB(info.ConnString,info.DBType);
 			db.InitilizeParam(Parameters);
 			db.UserInfo = info;
 
@@ -31,8 +28,7 @@ namespace Obdalin.APCommon
 
 		public System.Collections.ArrayList GetServerList() 
 		{
-			ArrayList alst = Serverlib.GetServerList();
-			return alst;
+			return Serverlib.GetServerList();
 		}
 
 		public System.Collections.ArrayList GetIdentityNames()
@@ -710,7 +706,6 @@ namespace Obdalin.APCommon
 		{
 			DbAccess db = this.InitilizeParam(Parameters);
 			
-			ExchData rData = null;
 			try
 			{
 				 mespbfile  pbfile = new mespbfile(db);
@@ -725,14 +720,12 @@ namespace Obdalin.APCommon
 			{
 				db.Close();
 			}
-			rData = db.SendParam;
-			return rData;
+			return db.SendParam;
 		}
 		public ExchData FilesDataDel(ExchData Parameters)
 		{
 			DbAccess db = this.InitilizeParam(Parameters);
 
-			ExchData rData = null;
 			try
 			{
 				string guid = Parameters.GetString("guid");
@@ -745,9 +738,8 @@ namespace Obdalin.APCommon
 			finally
 			{
 				db.Close();
-				rData = db.SendParam;
 			}
-			return rData;
+			return db.SendParam;
 		}
 		#endregion
 
@@ -780,7 +772,6 @@ namespace Obdalin.APCommon
 		{
 			DbAccess db = this.InitilizeParam(Parameters);
 			
-			ExchData rData = null;
 			try
 			{
 				mespbaddh pbaddh = new mespbaddh(db);
@@ -795,14 +786,12 @@ namespace Obdalin.APCommon
 			{
 				db.Close();
 			}
-			rData = db.SendParam;
-			return rData;
+			return db.SendParam;
 		}
 		public ExchData AddrDataDel(ExchData Parameters)
 		{
 			DbAccess db = this.InitilizeParam(Parameters);
 
-			ExchData rData = null;
 			try
 			{
 				string guid = Parameters.GetString("guid");
@@ -815,9 +804,8 @@ namespace Obdalin.APCommon
 			finally
 			{
 				db.Close();
-				rData = db.SendParam;
 			}
-			return rData;
+			return db.SendParam;
 		}
 		#endregion 
 
@@ -848,7 +836,6 @@ namespace Obdalin.APCommon
 		{
 			DbAccess db = this.InitilizeParam(Parameters);
 
-			ExchData rData = null;
 			try
 			{
 				mespbrem pbrem = new mespbrem(db);
@@ -863,14 +850,12 @@ namespace Obdalin.APCommon
 			{
 				db.Close();
 			}
-			rData = db.SendParam;
-			return rData;
+			return db.SendParam;
 		}
 		public ExchData RemarkDataDel(ExchData Parameters)
 		{
 			DbAccess db = this.InitilizeParam(Parameters);
 
-			ExchData rData = null;
 			try
 			{
 				string guid = Parameters.GetString("guid");
@@ -883,9 +868,8 @@ namespace Obdalin.APCommon
 			finally
 			{
 				db.Close();
-				rData = db.SendParam;
 			}
-			return rData;
+			return db.SendParam;
 		}
 		#endregion 
 

@@ -62,7 +62,6 @@ namespace Obdalin.APCommon
                     ird.Close();
                     ird.Dispose();
 
-                    odb.UserInfo = odb.UserInfo;
                     odb.SendParam["UserInfo"] = odb.UserInfo;
                 }
 

@@ -27,7 +27,7 @@ namespace Obdalin.APCommon
 		public ExchData AddrDataGet(string CodeNo,string CodeKey,string ad_oseq,TagDBMoveMethod LoadMethod)
 		{
 			string sql = "select * from mespbaddh "+
-				' '+"where code_no='"+(CodeNo ?? "").Replace("'", "''")+"'"+
+				" where code_no='"+(CodeNo ?? "").Replace("'", "''")+"'"+
 				"   and code_key='"+(CodeKey ?? "").Replace("'", "''")+"'";
 			SqlSplit ss = new SqlSplit(this.odb.DbType);
 			ss.SqlSelect = sql;

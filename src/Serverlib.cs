@@ -128,7 +128,7 @@ namespace Obdalin.APCommon
 			for (int i=0; i < serviceTypes.Length; i++) 
 			{ 
 				WellKnownServiceTypeEntry item=entries[i]; 	
-				serviceTypes[i] = item.TypeName.ToString()+","+item.AssemblyName+";"+item.ObjectUri.ToString(); 
+				serviceTypes[i] = item.TypeName+","+item.AssemblyName+";"+item.ObjectUri; 
 			} 
 			return serviceTypes; 
 		} 
@@ -142,19 +142,15 @@ namespace Obdalin.APCommon
 			ArrayList list=new ArrayList();
 			foreach(ActivatedServiceTypeEntry item in RemotingConfiguration.GetRegisteredActivatedServiceTypes())
 			{
-				string str;
-				str = item.TypeName + ", " + item.AssemblyName;
-				list.Add(str);
+				list.Add(item.TypeName + ", " + item.AssemblyName);
 			}
 
+			string[] arr=new String[list.Count];
+			for(int i=0;i<list.Count;i++)
 			{
-				string[] arr=new String[list.Count];
-				for(int i=0;i<list.Count;i++)
-				{
-					arr[i]=(string)list[i];
-				}
-				return arr;
+				arr[i]=(string)list[i];
 			}
+			return arr;
 		} 
 		#endregion
 
@@ -306,8 +302,7 @@ namespace Obdalin.APCommon
 			{
 				if(!IDR.IsDBNull(0))
 				{
-					string aa=IDR.GetString(0);
-					int no=Convert.ToInt32(aa);
+					int no=Convert.ToInt32(IDR.GetString(0));
 					seq=System.Convert.ToString(no+10001).Substring(1);
 				}
 			}
@@ -733,8 +728,7 @@ namespace Obdalin.APCommon
 			try
 			{
 	
-				string exprList=KeyList;
-				foreach(string expr in exprList.Split(';'))
+				foreach(string expr in KeyList.Split(';'))
 				{
 					string[] exprItem=expr.Split(',');
 					string PBNo=exprItem[0];
@@ -881,7 +875,6 @@ namespace Obdalin.APCommon
 
 
 				IDataReader IDR=odb.ExecuteReader(sql);				
-				ArrayList list=new ArrayList();
 				string fileName="";
 
 				if (IDR.Read())
@@ -1024,16 +1017,14 @@ namespace Obdalin.APCommon
 					queryItem.Qurem=IDR.IsDBNull(2)?"":IDR.GetString(2);
 					queryItem.Quval=IDR.IsDBNull(3)?"":IDR.GetString(3);
 					chkValue=IDR.IsDBNull(4)?"":IDR.GetString(4);
-					queryItem.Quchk=(chkValue=="Y"?true:false);
+					queryItem.Quchk=(chkValue=="Y");
 
 					list.Add(queryItem);
 				}
 				IDR.Close();
 				IDR.Dispose();
 
-				FormQueryObj[] qureyObjs=(FormQueryObj[])(list.ToArray(typeof(FormQueryObj)));
-				
-				odb.SendParam["FormQuery"]=qureyObjs;
+				odb.SendParam["FormQuery"]=(FormQueryObj[])(list.ToArray(typeof(FormQueryObj)));
 			}
 			catch(Exception ex)
 			{
@@ -1401,7 +1392,6 @@ namespace Obdalin.APCommon
 					//倒序更新
 					int n=max - i;
 					string[] seqItem=(string[])seqList[i];
-					string curval=seqItem[0]; //当前内码
 					string newval=n.ToString("0000");//新序号
 					string guid=seqItem[2];//GUID  
 
@@ -1414,7 +1404,6 @@ namespace Obdalin.APCommon
 				for(int i=0;i<seqList.Count;i++)
 				{
 					string[] seqItem=(string[])seqList[i];
-					string oldval=seqItem[0]; //当前内码
 					string curval=seqItem[1]; //当前内码
 					string guid=seqItem[2];//GUID  
 					
