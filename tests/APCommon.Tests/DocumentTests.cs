@@ -8,7 +8,7 @@ using Xunit;
 namespace Obdalin.APCommon.Tests
 {
 	/// <summary>
-	/// The table jobs of AppProxy: attachments, addresses, remarks, code tables, holds, images and lines.
+	/// The table calls of AppProxy: attachments, addresses, remarks, code tables, holds, images and lines.
 	/// </summary>
 	public class DocumentTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 namespace Obdalin.APCommon.Tests
 {
 	/// <summary>
-	/// The framework rules the jobs rest on, and their error paths.
+	/// The framework rules the calls rest on, and their error paths.
 	/// </summary>
 	public class FrameworkTests
 	{

@@ -9,7 +9,7 @@ using Xunit;
 namespace Obdalin.APCommon.Tests
 {
 	/// <summary>
-	/// The jobs a client calls on AppProxy, in-process against the test database.
+	/// The calls a client makes on AppProxy, in-process against the test database.
 	/// </summary>
 	public class ProxyTests
 	{
